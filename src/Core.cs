@@ -5,7 +5,7 @@ namespace OctreeRendering {
   /// <summary>
   /// No-op callbacks for places that need an action but have nothing to do.
   /// </summary>
-  public static class ActionUtil {
+  public static class ActionHelper {
     public static void NullAction() {
       /* Do nothing */
     }

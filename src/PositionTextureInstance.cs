@@ -1,3 +1,5 @@
+using ComponentFramework;
+using ComponentFramework.Modules;
 using Microsoft.DirectX.Direct3D;
 
 namespace OctreeRendering {

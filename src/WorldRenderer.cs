@@ -23,6 +23,7 @@ internal class WorldRenderer : Component
         new Dictionary<TileType, InstancedMesh>(TileTypeComparer.Default);
     TVCamera camera;
     TVRenderSurface occlusionSurface;
+    Device Device { get; }
 
     /// <summary>
     /// Set by view changes and by InitializeCulling. Without it, PreDraw keeps drawing the batches

@@ -1,0 +1,9 @@
+namespace OctreeRendering;
+
+using System;
+
+static class Program
+{
+    [STAThread]
+    static void Main() => new Core().Run();
+}

@@ -1,0 +1,6 @@
+namespace OctreeRendering;
+
+class TileInfo : Cell
+{
+    public TileType Type { get; set; }
+}
