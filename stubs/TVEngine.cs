@@ -51,8 +51,8 @@ public class TVEngine
 
     public void RenderToScreen()
     {
-        using (var screen = Window.CreateGraphics())
-            screen.DrawImageUnscaled(BackBuffer, 0, 0);
+        using var screen = Window.CreateGraphics();
+        screen.DrawImageUnscaled(BackBuffer, 0, 0);
         ShownText = text.ToArray();
         text.Clear();
     }

@@ -1,6 +1,5 @@
 namespace OctreeRendering.Tests;
 
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
