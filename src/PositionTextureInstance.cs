@@ -11,7 +11,7 @@ namespace OctreeRendering {
     public static readonly VertexElement[] VertexElements = new VertexElement[] {
       new VertexElement(0, 0, DeclarationType.Float3, DeclarationMethod.Default, DeclarationUsage.Position, 0 ),
       new VertexElement(0, 12, DeclarationType.Float2, DeclarationMethod.Default, DeclarationUsage.TextureCoordinate, 0 ),
-      new VertexElement( 0, 20, DeclarationType.Float1, DeclarationMethod.Default, DeclarationUsage.TextureCoordinate, 0 ),
+      new VertexElement( 0, 20, DeclarationType.Float1, DeclarationMethod.Default, DeclarationUsage.TextureCoordinate, 1 ),
       VertexElement.VertexDeclarationEnd
     };
     public Vector3f Position { get; set; }

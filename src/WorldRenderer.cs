@@ -55,6 +55,7 @@ internal class WorldRenderer : Component
         //have had a chance to respond.
         WorldState.WorldRebuilt += InitializeOcclusionQueries;
         WorldState.WorldRebuilt += InitializeMeshes;
+        WorldState.WorldRebuilt += InitializeCulling;
         SampleState.OctreeCullingMode.Changed += InitializeCulling;
         SampleState.OctreeTraversalCoarseness.Changed += InitializeOcclusionQueries;
         SampleState.OcclusionSurfaceFactor.Changed += InitializeOcclusionSurface;
@@ -143,6 +144,7 @@ internal class WorldRenderer : Component
     void InitializeOcclusionSurface()
     {
         occlusionSurface?.Destroy();
+        occlusionSurface = null;
 
         if (SampleState.OctreeCullingMode.Value.UsesOcclusionQueries())
         {
@@ -178,8 +180,10 @@ internal class WorldRenderer : Component
     void AssignQueryId(Octree<TileInfo>.Node node, int level, int maxLevels)
     {
         node.Id = maxOcclusionQueries++;
-        // A new id must not read a result left over from the previous numbering.
+        // A new id must not read a result left over from the previous numbering, nor a frustum
+        // containment left over from an earlier frustum pass.
         node.QueryPerformed = false;
+        node.FrustumContainment = ContainmentType.Intersects;
 
         if (level == maxLevels || node.Leaf)
             return;
@@ -356,7 +360,9 @@ internal class WorldRenderer : Component
                     if (node.Filled && node.FrustumContainment == ContainmentType.Contains)
                     {
                         // This is a full node inside the frustum, so no query is necessary for its children.
-                        DiscardNodeQueries(node, level, maxLevels);
+                        foreach (var child in node.Children)
+                            if (child != null)
+                                DiscardNodeQueries(child, level + 1, maxLevels);
                         AddTiles(node, center, size);
                     }
                     else

@@ -32,6 +32,10 @@ public class SampleTests
         var column = tiles.Where(tile => tile.Center.X == 10.5f && tile.Center.Z == 20.5f).Select(tile => tile.Center.Y).OrderBy(y => y);
         Assert.Equal(column.Select((_, i) => i + 0.5f), column);
         Assert.Equal(tiles.Count, sample.Counter("Instances Drawn"));
+
+        sample.Services.WorldState.OnWorldRebuilt();
+        sample.Frame();
+        Assert.Equal(tiles.Count, sample.Counter("Instances Drawn"));
     }
 
     [Fact]
@@ -76,6 +80,10 @@ public class SampleTests
             Assert.True(sample.Counter("Occlusion Queries Performed") > 0);
             Assert.InRange(sample.Counter("Instances Drawn"), 1, total - 1);
         }
+
+        // A full node inside the frustum, drawn whole, keeps its own query for its next visit.
+        Assert.Contains(Nodes(sample.Services.WorldState.Octree.Root, 3),
+            node => node.Filled && node.FrustumContainment == ContainmentType.Contains && node.QueryPerformed);
 
         sample.Press(Keys.D1);
         Assert.Equal("None", sample.Console("Octree Culling Mode [1]"));
@@ -159,6 +167,12 @@ public class SampleTests
         sample.MoveMouse(200, 0);
         sample.Frame();
         Assert.NotEqual(drawn, sample.Counter("Instances Drawn"));
+
+        // Occlusion queries alone keep nothing of the last frustum pass: turned back, the same tiles show.
+        sample.Press(Keys.D1);
+        sample.MoveMouse(0, 0);
+        sample.Frame();
+        Assert.Equal(drawn, sample.Counter("Instances Drawn"));
     }
 
     [Fact]
@@ -186,6 +200,14 @@ public class SampleTests
         var red = Enumerable.Range(buffer.Height / 2 - 1, 3).Select(y => buffer.GetPixel(buffer.Width / 2 + 20, y).ToArgb());
         Assert.Contains(Color.FromArgb(255, 0, 0).ToArgb(), red);
     }
+
+    /// <summary>
+    /// The node and those below it down to levels more.
+    /// </summary>
+    static IEnumerable<Octree<TileInfo>.Node> Nodes(Octree<TileInfo>.Node node, int levels) =>
+        levels == 0 || node.Leaf
+            ? new[] { node }
+            : node.Children.Where(child => child != null).SelectMany(child => Nodes(child, levels - 1)).Prepend(node);
 
     /// <summary>
     /// Every tile below node at the centre that WorldRenderer draws it at.
