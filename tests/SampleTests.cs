@@ -81,7 +81,8 @@ public class SampleTests
             Assert.InRange(sample.Counter("Instances Drawn"), 1, total - 1);
         }
 
-        // A full node inside the frustum, drawn whole, keeps its own query for its next visit.
+        // A full node inside the frustum above the traversal depth (4 at coarseness 2), drawn whole,
+        // keeps its own query for its next visit.
         Assert.Contains(Nodes(sample.Services.WorldState.Octree.Root, 3),
             node => node.Filled && node.FrustumContainment == ContainmentType.Contains && node.QueryPerformed);
 
