@@ -57,13 +57,13 @@ class CameraState : Service, ICameraState
 
         oldProjection = Projection;
 
-        var dummyAspect = 0f;
-        var dummyNearPlane = 0f;
-        var dummyFarPlane = 0f;
-        Camera.GetViewFrustum(ref dummyAspect, ref dummyFarPlane, ref dummyNearPlane);
-        NearPlane = dummyNearPlane;
-        FarPlane = dummyFarPlane;
-        FieldOfView = dummyAspect;
+        var fieldOfView = 0f;
+        var nearPlane = 0f;
+        var farPlane = 0f;
+        Camera.GetViewFrustum(ref fieldOfView, ref farPlane, ref nearPlane);
+        NearPlane = nearPlane;
+        FarPlane = farPlane;
+        FieldOfView = fieldOfView;
 
         UpdateFrustum();
 
