@@ -70,8 +70,7 @@ internal class WorldRenderer : Component
     {
         foreach (var mesh in meshes.Values)
         {
-            var mesh1 = mesh;
-            Core.UnloadComponent(mesh1);
+            Core.UnloadComponent(mesh);
         }
 
         meshes.Clear();
@@ -124,7 +123,7 @@ internal class WorldRenderer : Component
 
         // Half-extent of the root. Centered at (size, size, size), the octree spans 0 to Size on
         // each axis, so Size 64 gives center (32, 32, 32) and half-extent 32.
-        var size = WorldState.Octree.Size / (float)2;
+        var size = WorldState.Octree.Size / 2f;
 
         if (SampleState.OctreeCullingMode == CullingMode.None)
             AddTiles(WorldState.Octree.Root, new(size), size);
@@ -150,7 +149,7 @@ internal class WorldRenderer : Component
         {
             occlusionSurface = Scene.CreateRenderSurfaceEx(-1, -1,
                 (CONST_TV_RENDERSURFACEFORMAT)23, true, true,
-                1f / (int)SampleState.OcclusionSurfaceFactor);
+                1f / SampleState.OcclusionSurfaceFactor);
 
             occlusionSurface.SetNewCamera(camera);
         }
@@ -166,7 +165,7 @@ internal class WorldRenderer : Component
         {
             // Depth at which traversal stops and a node's whole subtree is drawn or queried as
             // one. For example, Size 64 with coarseness 2 gives 6 - 2 = 4.
-            var maxLevels = (int)Math.Log(WorldState.Octree.Size, 2) - (int)SampleState.OctreeTraversalCoarseness;
+            var maxLevels = (int)Math.Log(WorldState.Octree.Size, 2) - SampleState.OctreeTraversalCoarseness;
 
             maxOcclusionQueries = 0;
             // Numbers nodes depth-first from 0, so every id is below the pool size passed to
@@ -218,8 +217,8 @@ internal class WorldRenderer : Component
 
     void DoFrustumCulling()
     {
-        var size = WorldState.Octree.Size / (float)2;
-        var maxLevels = (int)Math.Log(WorldState.Octree.Size, 2) - (int)SampleState.OctreeTraversalCoarseness;
+        var size = WorldState.Octree.Size / 2f;
+        var maxLevels = (int)Math.Log(WorldState.Octree.Size, 2) - SampleState.OctreeTraversalCoarseness;
 
         frustumCulledInstances = 0;
 
@@ -283,8 +282,8 @@ internal class WorldRenderer : Component
     {
         occlusionQueriesPerformed = 0;
         synchronousQueries = 0;
-        var size = WorldState.Octree.Size / (float)2;
-        var maxLevels = (int)Math.Log(WorldState.Octree.Size, 2) - (int)SampleState.OctreeTraversalCoarseness;
+        var size = WorldState.Octree.Size / 2f;
+        var maxLevels = (int)Math.Log(WorldState.Octree.Size, 2) - SampleState.OctreeTraversalCoarseness;
 
         occlusionSurface.StartRender(true);
         Scene.SetColorWriteEnable(false, false, false, false);
